@@ -188,7 +188,7 @@ namespace Ixlelin.Framework.UI {
     public String FileUrl = "";
 
     public void Render(TextWriter objTextWriter) {
-      objTextWriter.WriteLine("<iframe src=\"" + HttpUtility.HtmlAttributeEncode(FileUrl) + "\" style=\"width:100%;height:95%\"></iframe>");
+      objTextWriter.WriteLine("<script src=\"../js/ixlelin.js\"></script><iframe src=\"" + HttpUtility.HtmlAttributeEncode(FileUrl) + "\" style=\"width:100%;height:95%\"></iframe>");
     }
   }
 
