@@ -3,7 +3,7 @@
 # mod-mono-server4 and Apache at http://127.0.0.1:8080/. "./start.sh test" then runs the tests.
 set -e
 cd "$(dirname "$0")"
-PKGS="mono-devel apache2 libapache2-mod-mono mono-apache-server4 postgresql"
+PKGS="curl mono-devel apache2 libapache2-mod-mono mono-apache-server4 postgresql"
 dpkg -s $PKGS >/dev/null 2>&1 || { apt-get update -q; DEBIAN_FRONTEND=noninteractive apt-get install -y -q $PKGS; }
 cfg() { sed -n "s/.*key=\"$1\" value=\"\([^\"]*\)\".*/\1/p" web/Web.config; }
 pg() { (cd / && su postgres -c "psql -tAc \"$1\""); }
