@@ -9,7 +9,7 @@ using Ixlelin.Framework.Util;
 
 namespace Ixlelin.Framework.UI {
 
-  public class WebControl {
+  public abstract class WebControl {
     public String Name = "";
     public String Text = "";
     public String Caption = "";
@@ -25,9 +25,7 @@ namespace Ixlelin.Framework.UI {
     public Boolean LINE_REVEAL;
     public int Index;
 
-    public virtual String Input() {
-      return Tag("text", "");
-    }
+    public abstract String Input();
 
     protected String Tag(String type, String extra) {
       return "<input type=" + type + " name=\"" + Name + "\" value=\"" + HttpUtility.HtmlAttributeEncode(Text) + "\" size=" + Length + extra + ">";
