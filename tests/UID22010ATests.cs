@@ -26,7 +26,7 @@ namespace Ixlelin.Tests {
     }
 
     static String Export(String page) {
-      return Get(HttpUtility.HtmlDecode(Regex.Match(page, @"\.\./UPl/([^&]*(&amp;[^&]*)*?)&#39;").Groups[1].Value));
+      return Get(HttpUtility.HtmlDecode(Regex.Match(page, @"\.\./UPl/([^']*?)&#39;").Groups[1].Value));
     }
 
     [Fact]
