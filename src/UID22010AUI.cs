@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Collections.Concurrent;
 
 using System.IO;
 using System.Text;
@@ -24,10 +25,10 @@ namespace Ixlelin.UserPanel {
     /// Cache of column metadata keyed by database name, then table and column (for example
     /// "DB1_COLUMN_STKRTBM_ITEM_NO"). It is static, so it is shared by every request and every
     /// instance for the life of the application domain. Entries are only added, never refreshed, so
-    /// column-type changes in ZUCOLUTM are not seen until a restart. Writes come from concurrent
-    /// requests with no lock around the Dictionary.
+    /// column-type changes in ZUCOLUTM are not seen until a restart. Concurrent requests read and
+    /// write it, so it is a ConcurrentDictionary.
     /// </summary>
-    private static Dictionary<String, VContexts> oData = new Dictionary<String, VContexts>();
+    private static ConcurrentDictionary<String, VContexts> oData = new ConcurrentDictionary<String, VContexts>();
 
     private WebPanels objWebPanels;
     private ZZCaptions oZZCaptions; 
@@ -311,9 +312,9 @@ Dot.StreamObject.ZZTrace.Debug(ZFILE_NAME,objUID22010ABB.WXFLite.RecordCount);
 
     public override void Process() {
 
-    	// cAUTH_CODE is set to 1 in OnInit on a session timeout or an invalid request. In that
-    	// case base processing, and with it the search, preview and cancel handlers, is skipped
-    	// entirely.
+    	// cAUTH_CODE is set to 1 in OnInit on a session timeout, an invalid request or a denied
+    	// access right. In that case base processing, and with it the search, preview and cancel
+    	// handlers, is skipped entirely.
     	if (cAUTH_CODE == 1) {
     	} else {
 
@@ -748,6 +749,7 @@ Dot.StreamObject.ZZTrace.Debug(ZFILE_NAME,objUID22010ABB.WXFLite.RecordCount);
 
             		oZUPRGDTM.MoveNext();
 				}
+				oZUPRGDTM.Close();
 
 				/*
 				* Fixed Filter
@@ -784,6 +786,7 @@ Dot.StreamObject.ZZTrace.Debug(ZFILE_NAME,objUID22010ABB.WXFLite.RecordCount);
                 oWindow.AddWebForm(oXForm);
 
             } else {
+                cAUTH_CODE = 1;
                 oWindow.MessageBox(this.oZZCaptions.Caption(this.UID_CODE, "lbl_AccessRight"));
             }
 

@@ -46,9 +46,10 @@ namespace Ixlelin.Tests {
     [InlineData("LB-REMOTE", "Invalid log-in")]
     [InlineData("UNKNOWN", "timed out")]
     public void RefusalShowsItsMessage(String liveBlock, String message) {
-      String sPage = Get("UID22010A.ashx?ZZLiveBlock=" + liveBlock);
-      Assert.Contains(message, Regex.Match(sPage, "<div id=ZZMessageBox>.*</div>").Value);
-      Assert.DoesNotContain("Txt_STKRTBM_ITEM_NO", sPage);
+      foreach (String sPage in new[] { Get("UID22010A.ashx?ZZLiveBlock=" + liveBlock), Post("ZZLiveBlock=" + liveBlock + "&ZZEventStatus=SEARCH") }) {
+        Assert.Contains(message, Regex.Match(sPage, "<div id=ZZMessageBox>.*</div>").Value);
+        Assert.DoesNotContain("Txt_STKRTBM_ITEM_NO", sPage);
+      }
     }
 
     [Fact]
