@@ -246,7 +246,7 @@ namespace Ixlelin.UserPanel {
 
 		// A new cache key is issued on every search. Earlier keys stay in whatever store
 		// XDataCache writes to.
-		oXDataCache.LOGON_CACHE = Ixlelin.Framework.Util.ZZGeneral.XUID();
+		oXDataCache.LOGON_CACHE = ZZGeneral.XUID();
 		oXDataCache.APP_PATH = this.APP_PATH;
 		oXDataCache.ZZLOGON_ID = this.ZZLOGON_ID;
 		oXDataCache.ZZLiveBlock = this.ZZLiveBlock;
@@ -257,7 +257,7 @@ namespace Ixlelin.UserPanel {
 		oXDataCache.IPAddress = ZZGeneral.IPAddress();
      	
 		oXDataCache.CONTEXT = objUID22010ABB.WXFLite;
-Dot.StreamObject.ZZTrace.Debug(ZFILE_NAME,objUID22010ABB.WXFLite.RecordCount);
+ZZTrace.Debug(ZFILE_NAME,objUID22010ABB.WXFLite.RecordCount);
 		oXDataCache.Write();
 
 		String oFile = this.APP_PATH + "Layouts\\Default\\UID22010A.lst";
@@ -302,10 +302,7 @@ Dot.StreamObject.ZZTrace.Debug(ZFILE_NAME,objUID22010ABB.WXFLite.RecordCount);
 	
     public override void OnCancel() {
 
-		String LOGON_CACHE  = this.objWebHideBox.Text; 
-
-        // Cancelling restores the view status to the current event status. The cache key read
-        // above is not used.
+        // Cancelling restores the view status to the current event status.
         this.ZZVIEW_STATUS_CODE = ZZEventStatus;
 
     }
