@@ -126,53 +126,42 @@ namespace Ixlelin.UserPanel {
 		// exists, no document is produced and ZZFILE_Url stays empty.
 		String oFile = this.APP_PATH + "cfg\\PrintableDocument.xml";
 
-		bool lxExist = File.Exists(oFile);
-		if (!lxExist) {
+		if (!File.Exists(oFile)) {
 			oFile = this.APP_PATH + "cfg\\PrintableDocument.config";
 		}
 
-		lxExist = File.Exists(oFile);
-		if (lxExist) {
+		if (File.Exists(oFile)) {
 
-			StringBuilder oRead = new StringBuilder();
-
-			lxExist = File.Exists(oFile);
-			if (lxExist) {
-				oRead = ZZGeneral.ReadStream(oFile);
-			}
+			StringBuilder oRead = ZZGeneral.ReadStream(oFile);
 
 			VContexts oVContexts = new VContexts(oRead.ToString());
 
 			String oDefaultPrintableDocument = oVContexts.getValue("DefaultPrintableDocument");
 
-			String ClassName = "";
-			lxExist = String.IsNullOrEmpty(oDefaultPrintableDocument);
-			if (lxExist) {
+			if (String.IsNullOrEmpty(oDefaultPrintableDocument)) {
 				// With no DefaultPrintableDocument setting, the "ll" entry is used to look up the
 				// extension class name.
 				oDefaultPrintableDocument = "ll";
 			}
 
-			String ClassNodes
+			String oClassName
 				= oVContexts.getValue(oDefaultPrintableDocument);
 
 			// The setting value is used both as the DLL file name under System\Extensions and as
 			// the type name passed to CreateInstance, so the two must match.
-			ClassName = this.APP_PATH + "System\\Extensions\\" + ClassNodes + ".dll";
+			String oAssemblyFile = this.APP_PATH + "System\\Extensions\\" + oClassName + ".dll";
 
-			lxExist = File.Exists(ClassName);
-			if (lxExist) {
+			if (File.Exists(oAssemblyFile)) {
 
-				System.Reflection.Assembly assembly1 
-					= Dot.StreamObject.Util.ReadAssembly(ClassName);
+				System.Reflection.Assembly oAssembly 
+					= Dot.StreamObject.Util.ReadAssembly(oAssemblyFile);
 
 				PrintableDocument oPrintableDocument 
-					= (PrintableDocument) assembly1.CreateInstance(ClassNodes);
+					= (PrintableDocument) oAssembly.CreateInstance(oClassName);
 
 				String oLST = this.APP_PATH + "Layouts\\Default\\UID22010A.lst";
 
-				lxExist = File.Exists(oLST);
-				if (lxExist) {
+				if (File.Exists(oLST)) {
 					objWebCells.Wxf_LLViewer = true;
 				}
 
