@@ -301,8 +301,7 @@ ZZTrace.Debug(ZFILE_NAME,objUID22010ABB.WXFLite.RecordCount);
     	// cAUTH_CODE is set to 1 in OnInit on a session timeout, an invalid request or a denied
     	// access right. In that case base processing, and with it the search, preview and cancel
     	// handlers, is skipped entirely.
-    	if (cAUTH_CODE == 1) {
-    	} else {
+    	if (cAUTH_CODE != 1) {
 
 	        // Errors are trapped here so the page still renders. Only LogisticException reaches
 	        // the user as a message box; StreamException and other failures are only traced.
@@ -831,7 +830,7 @@ ZZTrace.Debug(ZFILE_NAME,objUID22010ABB.WXFLite.RecordCount);
     /// </summary>
     public override void Render(HtmlTextWriter objTextWriter) {
 
-		Boolean mzFILE_Url = false;
+		Boolean oFileExists = false;
 
 		ZZTrace.Debug(ZFILE_NAME,this.ZZFILE_Url);
 					if (ZZFILE_Url != "") {
@@ -842,15 +841,12 @@ ZZTrace.Debug(ZFILE_NAME,objUID22010ABB.WXFLite.RecordCount);
 						// the generated file exists on disk. Otherwise the normal window is
 						// rendered.
 						if (File.Exists(ZZFILE_Url)) {
-							mzFILE_Url = true;
+							oFileExists = true;
 						}
 
 					}
 
-        	  StringBuilder update;
-            StringWriter javascript;
-
-		if (FILE_Viewer && mzFILE_Url) {
+		if (FILE_Viewer && oFileExists) {
 
 			objTextWriter.WriteLine("<html>");
 			objTextWriter.WriteLine("<head>");
@@ -900,8 +896,8 @@ ZZTrace.Debug(ZFILE_NAME,objUID22010ABB.WXFLite.RecordCount);
 
 		    // The script blocks are written into a local buffer that is not sent to objTextWriter,
 		    // so they add nothing to the response.
-		    update = new StringBuilder();
-			javascript = new StringWriter(update);
+		    StringBuilder update = new StringBuilder();
+			StringWriter javascript = new StringWriter(update);
 
 			objXStatus.CodeBlock(javascript);
 		    oWindow.CodeBlock(javascript);
